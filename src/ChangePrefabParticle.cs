@@ -31,6 +31,7 @@ public class ChangePrefabParticle
 		}
 	}
 	
+	[MenuItem("Selrifen/ArtChecker/特效/粒子缩放改为Hierarchy/全部Prefab")]
 	public static void ChangePrefabParticlePrefabs()
 	{
 		string[] prefabpaths = AssetDatabase.FindAssets("t:Prefab",new string[]{mountPath});
@@ -53,6 +54,7 @@ public class ChangePrefabParticle
 		EditorUtility.DisplayDialog("ChangeParticle","Change successfully","OK");
 	}
 
+	[MenuItem("Selrifen/ArtChecker/特效/粒子缩放改为Hierarchy/选中对象")]
 	public static void ChangePrefabParticleSelectObjs()
 	{
 		GameObject[] objs = Selection.gameObjects;
@@ -72,6 +74,7 @@ public class ChangePrefabParticle
 	/// Any selected asset that is not a GameObject is treated as a folder and searched for prefabs;
 	/// a selected GameObject is processed directly.
 	/// </summary>
+	[MenuItem("Selrifen/ArtChecker/特效/粒子缩放改为Hierarchy/选中目录")]
 	public static void ChangePrefabParticleDir()
 	{
 		Object[] objs = Selection.objects;

@@ -18,6 +18,7 @@ public class GameUITextureCheck : EditorWindow
     Vector2 _scrollPos;
     private static float _widthWindow = 900;
     private static float _heightWindow = 900;
+    [MenuItem("Selrifen/ArtChecker/UI/清除UITexture图片")]
     public static void StartCheck()
     {
         EditorWindow.GetWindowWithRect(typeof(GameUITextureCheck), new Rect(0, 0, _widthWindow, _heightWindow), true);

@@ -36,6 +36,7 @@ public class TextureUICheckUtil : EditorWindow
     /// </summary>
     private static string _currentPath = Directory.GetCurrentDirectory();
 
+    [MenuItem("Selrifen/ArtChecker/UI/查找资源引用")]
     public static void StartCheck()
     {
         EditorWindow.GetWindowWithRect(typeof(TextureUICheckUtil), new Rect(0, 0, _widthWindow, _heightWindow), true);

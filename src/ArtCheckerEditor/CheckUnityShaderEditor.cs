@@ -28,6 +28,7 @@ namespace ArtCheckerEditor
         /// A single checker is reused across runs, and its cached _sceneRoot carries over too.
         /// </summary>
         private static CheckUnityShader _instance;
+        [MenuItem("Selrifen/ArtChecker/检查场景Shader")]
         public static void StartCheck()
         {
             if (_instance == null)

@@ -33,6 +33,7 @@ namespace ArtCheckerEditor {
 		/// Only renderers under root objects named exactly "SceneRoot" are converted; every such
 		/// root in the active scene is processed.
 		/// </summary>
+		[MenuItem("Selrifen/ArtChecker/Shader/场景材质转烘焙Shader")]
 		public static void SceneToBake() {
 			int cnt = 0;
 			UnityEngine.SceneManagement.Scene sc = UnityEngine.SceneManagement.SceneManager.GetActiveScene();
@@ -57,6 +58,7 @@ namespace ArtCheckerEditor {
 			Debug.Log("转换Shader的材质数量为: " + cnt);
 		}
 
+		[MenuItem("Selrifen/ArtChecker/Shader/场景材质转运行时Shader")]
 		public static void SceneToRuntime() {
 			int cnt = 0;
 			UnityEngine.SceneManagement.Scene sc = UnityEngine.SceneManagement.SceneManager.GetActiveScene();
@@ -81,6 +83,7 @@ namespace ArtCheckerEditor {
 		/// Works on the single active selection: a .mat asset, or a folder whose direct .mat files
 		/// are converted (subfolders are not searched).
 		/// </summary>
+		[MenuItem("Selrifen/ArtChecker/Shader/选中材质转烘焙Shader")]
 		public static void SelectedToBake() {
 			int cnt = 0, total = 0;
 			int insID = Selection.activeInstanceID;
@@ -109,6 +112,7 @@ namespace ArtCheckerEditor {
 			Debug.Log("转换Shader的材质数量为: " + cnt + "/" + total);
 		}
 
+		[MenuItem("Selrifen/ArtChecker/Shader/选中材质转运行时Shader")]
 		public static void SelectedToRuntime() {
 			int cnt = 0, total = 0;
 			int insID = Selection.activeInstanceID;
@@ -131,6 +135,7 @@ namespace ArtCheckerEditor {
 			Debug.Log("转换Shader的材质数量为: " + cnt + "/" + total);
 		}
 
+		[MenuItem("Selrifen/ArtChecker/Shader/导出材质Shader表")]
 		public static void ExportAllMaterialShaderTable() {
 			string[] fs = Directory.GetFiles(Defines.RawResourcePath, "*.mat", SearchOption.AllDirectories);
 
@@ -229,6 +234,7 @@ namespace ArtCheckerEditor {
 			}
 		}
 
+		[MenuItem("Selrifen/ArtChecker/Shader/导出Prefab材质Shader表")]
 		public static void ExportAllPrefabMaterialShaderTable() {
 			// 收集所有的特效Perfab，然后统计它的所有材质
 			string[] fs = Directory.GetFiles(Defines.ResourceVFXPath, "*.prefab", SearchOption.AllDirectories);

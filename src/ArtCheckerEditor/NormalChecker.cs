@@ -8,6 +8,7 @@ namespace ArtCheckerEditor
 {
 	public class NormalChecker
 	{
+		[MenuItem("Selrifen/ArtChecker/显示法线")]
 		public static void AddShowNormalScript()
 		{
 			// On the first run the script file is only written; the type does not exist until

@@ -15,6 +15,7 @@ namespace ArtCheckerEditor
         /// </summary>
         public const string CN_BUILDIN_MESH_PATH = "Library/unity default resources";
 
+        [MenuItem("Selrifen/ArtChecker/特效/检查特效引用的Mesh")]
         public static void Do()
         {
             ProcessEx(Defines.ResourceVFXPath);

@@ -7,6 +7,7 @@ namespace ArtCheckerEditor
 {
     public class ParticleSubemitterCheck
     {
+        [MenuItem("Selrifen/ArtChecker/特效/检查子特效引用")]
         public static void CheckAllVFX()
         {
             string[] fs = Directory.GetFiles(Defines.ResourceVFXPath, "*.prefab", SearchOption.AllDirectories);

@@ -12,6 +12,7 @@ namespace ArtCheckerEditor
     {
         static string _assetPath = "Assets/";
 
+        [MenuItem("Selrifen/ArtChecker/纹理/检查WrapMode")]
         public static void All()
         {
             List<string> files = FileFinder.GetFiles(_assetPath, false, new string[] { "*.jpg", "*.jpeg", "*.tga", "*.png"});

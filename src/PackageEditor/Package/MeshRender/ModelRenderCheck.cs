@@ -6,6 +6,7 @@ using System.IO;
 using System;
 using PackageEditor.Package.MeshRender;
 using ArtCheckerEditor;
+using EditorSharedLibary;
 
 namespace PackageEditor.Package.MeshRender
 {
@@ -22,7 +23,7 @@ namespace PackageEditor.Package.MeshRender
         {
             List<string> list = new List<string>();
 
-            list.AddRange(Utils.GetFiles(CN_PREFAB_PATH, CN_PREFAB_EXT, SearchOption.AllDirectories, ".svn|.DStore|.DS_Store|.meta|.cs"));
+            list.AddRange(FileFinder.GetFiles(CN_PREFAB_PATH, CN_PREFAB_EXT, SearchOption.AllDirectories, ".svn|.DStore|.DS_Store|.meta|.cs"));
 
             Debug.Log("PathCount:" + list.Count);
             return list;

@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEditor;
 using System.Collections.Generic;
 using ArtCheckerEditor;
+using EditorSharedLibary;
 using System;
 
 namespace PackageEditor.Package.MeshRender
@@ -24,7 +25,7 @@ namespace PackageEditor.Package.MeshRender
             List<string> listPath = new List<string>();
             // The exclusion string matches Defines.CommonExceptionEx; if one changes, the other
             // should too.
-            listPath.AddRange(Utils.GetFiles(CN_PREFAB_PATH, CN_PREFAB_EXT, System.IO.SearchOption.AllDirectories, ".svn|.DStore|.DS_Store|.meta|.cs"));
+            listPath.AddRange(FileFinder.GetFiles(CN_PREFAB_PATH, CN_PREFAB_EXT, System.IO.SearchOption.AllDirectories, ".svn|.DStore|.DS_Store|.meta|.cs"));
             Debug.Log("PathCount:" + listPath.Count.ToString());
             return listPath;
         }
@@ -32,7 +33,7 @@ namespace PackageEditor.Package.MeshRender
         public static List<string> GetSceneList()
         {
             List<string> listPath = new List<string>();
-            listPath.AddRange(Utils.GetFiles(CN_SCENE_PATH, CN_SCENE_EXT, System.IO.SearchOption.AllDirectories, ".svn|.DStore|.DS_Store|.meta|.cs"));
+            listPath.AddRange(FileFinder.GetFiles(CN_SCENE_PATH, CN_SCENE_EXT, System.IO.SearchOption.AllDirectories, ".svn|.DStore|.DS_Store|.meta|.cs"));
             Debug.Log("PathCount:" + listPath.Count.ToString());
             return listPath;
         }

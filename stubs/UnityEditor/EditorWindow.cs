@@ -1,0 +1,113 @@
+// Stand-in for Unity's UnityEditor windows, dialogs, prefs, IMGUI helpers and menu attribute: not
+// part of the tools.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+
+namespace UnityEditor
+{
+    [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
+    public sealed class MenuItem : Attribute
+    {
+        public string menuItem;
+
+        public MenuItem(string itemName) : this(itemName, false, 1000) { }
+
+        public MenuItem(string itemName, bool isValidateFunction, int priority) { menuItem = itemName; }
+    }
+
+    public class Editor : ScriptableObject
+    {
+    }
+
+    public enum MessageType { None, Info, Warning, Error }
+
+    /// <summary>Open windows get Update, OnInspectorUpdate and OnGUI from the host on each GUI pass.</summary>
+    public class EditorWindow : ScriptableObject
+    {
+        internal static readonly List<EditorWindow> s_open = new List<EditorWindow>();
+
+        /// <summary>The open window of that type, or a new one that gets OnFocus once.</summary>
+        public static EditorWindow GetWindow(Type t, bool utility = false, string title = null)
+        {
+            EditorWindow window = s_open.Find(w => w.GetType() == t);
+            if (window == null)
+            {
+                window = (EditorWindow)Activator.CreateInstance(t, true);
+                s_open.Add(window);
+                window.Call("OnFocus");
+            }
+            return window;
+        }
+
+        public static EditorWindow GetWindowWithRect(Type t, Rect rect, bool utility) { return GetWindow(t, utility); }
+
+        /// <summary>GetWindow has already opened it.</summary>
+        public void Show() { }
+
+        /// <summary>Calls a message method of the window, public or not, as Unity does.</summary>
+        internal void Call(string message)
+        {
+            MethodInfo m = GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+            if (m != null)
+                m.Invoke(this, null);
+        }
+    }
+
+    public class EditorUtility
+    {
+        internal static string s_nextOpenFile;
+
+        public static void DisplayProgressBar(string title, string info, float progress) { }
+
+        public static void ClearProgressBar() { }
+
+        /// <summary>Prints the dialog and answers OK.</summary>
+        public static bool DisplayDialog(string title, string message, string ok)
+        {
+            Console.WriteLine("Dialog: " + title + ": " + message);
+            return true;
+        }
+
+        /// <summary>The host's -openFile answer, once; "" (cancelled) after that.</summary>
+        public static string OpenFilePanel(string title, string directory, string extension)
+        {
+            string path = s_nextOpenFile ?? "";
+            s_nextOpenFile = null;
+            return path;
+        }
+
+        /// <summary>SaveAssets writes every changed asset, so there is nothing to mark.</summary>
+        public static void SetDirty(UnityEngine.Object target) { }
+    }
+
+    /// <summary>Kept in memory for the host's run.</summary>
+    public class EditorPrefs
+    {
+        static readonly Dictionary<string, object> s_values = new Dictionary<string, object>();
+
+        public static string GetString(string key, string defaultValue) { return s_values.ContainsKey(key) ? (string)s_values[key] : defaultValue; }
+
+        public static void SetString(string key, string value) { s_values[key] = value; }
+
+        public static bool GetBool(string key, bool defaultValue) { return s_values.ContainsKey(key) ? (bool)s_values[key] : defaultValue; }
+
+        public static void SetBool(string key, bool value) { s_values[key] = value; }
+    }
+
+    public class EditorGUILayout
+    {
+        public static void HelpBox(string message, MessageType type) { GUI.Record("HelpBox " + type, message); }
+
+        public static void BeginHorizontal(params GUILayoutOption[] options) { }
+
+        public static void EndHorizontal() { }
+    }
+
+    public class EditorGUIUtility
+    {
+        /// <summary>The host draws with the light skin.</summary>
+        public static bool isProSkin { get { return false; } }
+    }
+}
