@@ -117,10 +117,9 @@ namespace ArtCheckerEditor
                             {
                                 case RendererType.MeshRenderer:
                                     MeshFilter mf = _renders[j].transform.GetComponent<MeshFilter>();
-                                    // A MeshRenderer with no MeshFilter ends the whole scene check
-                                    // with return, not just this renderer, so no end marker is
-                                    // added.
-                                    if (mf == null) return;
+                                    // A MeshRenderer with no MeshFilter is skipped; the scene's
+                                    // other renderers are still checked.
+                                    if (mf == null) continue;
                                     MeshRenderer mr = _renders[j].transform.GetComponent<MeshRenderer>();
                                     Mesh mesh = mf.sharedMesh;
                                     uMaterials = mr.sharedMaterials;
