@@ -85,9 +85,9 @@ namespace ArtCheckerEditor
                 count++;
                 EditorUtility.DisplayProgressBar("检查场景中的Miss脚本" + allTrans.Length.ToString(), "正在处理:" + trans.name, (float)count / (float)allTrans.Length);
 
-                // This is plain assignment, so only the last object scanned decides whether the
-                // scene is saved.
-                isContainsMiss = HasMissScript(trans, true);
+                // The |= keeps the result true once any object had a missing script, so the scene
+                // is saved.
+                isContainsMiss |= HasMissScript(trans, true);
             }
             if (isContainsMiss == true)
             {
