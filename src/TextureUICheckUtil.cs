@@ -131,9 +131,8 @@ public class TextureUICheckUtil : EditorWindow
             {
                 Init();
                 GetSelectItem();
-                // Re-analysis uses the folder from the previous run, and only then takes the newly
-                // chosen folder as current.
-                GetAllPrefabs(_currentPerfabPath);
+                // Re-analysis searches the folder chosen now, as the first analysis does.
+                GetAllPrefabs(_uiPerfabPath);
                 CheckEveryPrefab();
                 _currentPerfabPath = _uiPerfabPath;
             }

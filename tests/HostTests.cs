@@ -18,7 +18,7 @@ namespace ArtChecker.Tests
             };
             using (Project p = new Project())
             {
-                string output = p.Write("Assets/readme.txt", "").Run("-list");
+                string output = p.Run("-list");
                 Assert.Equal(0, p.ExitCode);
                 foreach (string item in items)
                     Assert.Contains("Selrifen/ArtChecker/" + item + "\n", output);

@@ -20,6 +20,8 @@ namespace ArtChecker.Tests
 
         public int ExitCode;
 
+        public Project() { Directory.CreateDirectory(Dir); }
+
         public string PathOf(string relative) { return Path.Combine(Dir, relative); }
 
         public Project Write(string relative, string text)

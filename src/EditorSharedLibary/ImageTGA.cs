@@ -5,7 +5,7 @@ namespace Telnefen.Editor.SharedLibary
 {
     /// <summary>
     /// Writes a bitmap as an uncompressed true-colour TGA file (image type 2): 24 bits a pixel, or
-    /// 32 when the bitmap's format has alpha, rows stored bottom-up.
+    /// 32 when the bitmap's format has alpha, rows stored from the top.
     /// </summary>
     public class ImageTGA
     {
@@ -26,8 +26,8 @@ namespace Telnefen.Editor.SharedLibary
                 w.Write((short)Image.Width);
                 w.Write((short)Image.Height);
                 w.Write((byte)bits);
-                w.Write((byte)(hasAlpha ? 8 : 0)); // alpha bits, origin bottom-left
-                for (int y = Image.Height - 1; y >= 0; y--)
+                w.Write((byte)(0x20 | (hasAlpha ? 8 : 0))); // origin top-left, alpha bits
+                for (int y = 0; y < Image.Height; y++)
                 {
                     for (int x = 0; x < Image.Width; x++)
                     {
