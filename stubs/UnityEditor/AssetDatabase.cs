@@ -141,7 +141,7 @@ namespace UnityEditor
         }
     }
 
-    public enum ReplacePrefabOptions { Default = 0, ConnectToPrefab = 1, ReplaceNameBased = 2 }
+    public enum ReplacePrefabOptions { Default = 0 }
 
     public class PrefabUtility
     {

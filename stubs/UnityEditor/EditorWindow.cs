@@ -21,7 +21,7 @@ namespace UnityEditor
     {
     }
 
-    public enum MessageType { None, Info, Warning, Error }
+    public enum MessageType { Warning = 2, Error = 3 }
 
     /// <summary>Open windows get Update, OnInspectorUpdate and OnGUI from the host on each GUI pass.</summary>
     public class EditorWindow : ScriptableObject

@@ -38,7 +38,6 @@ namespace UnityEngine
     public class AnimationClipPair
     {
         public AnimationClip originalClip;
-        public AnimationClip overrideClip;
     }
 
     public class Animator : Component

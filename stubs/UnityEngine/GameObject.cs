@@ -22,8 +22,6 @@ namespace UnityEngine
 
         public Transform transform { get; private set; }
 
-        public bool activeSelf { get { return m_active; } }
-
         public Component GetComponent(Type type)
         {
             return m_components.FirstOrDefault(type.IsInstanceOfType);

@@ -43,8 +43,6 @@ namespace UnityEngine
 
         public override int GetHashCode() { return m_id; }
 
-        public override string ToString() { return name; }
-
         public static void DestroyImmediate(Object obj) { DestroyImmediate(obj, false); }
 
         public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)

@@ -1,5 +1,4 @@
 // Stand-in for Unity's particle system and its renderer: not part of the tools.
-using System.Linq;
 
 namespace UnityEngine
 {

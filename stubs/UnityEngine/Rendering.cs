@@ -106,7 +106,7 @@ namespace UnityEngine
 
     public class Shader : Object
     {
-        public const string BuiltinPath = "Resources/unity_builtin_extra";
+        internal const string BuiltinPath = "Resources/unity_builtin_extra";
         static readonly string[] s_builtins = { "Standard", "Legacy Shaders/Diffuse", "Legacy Shaders/Transparent/Diffuse", "Legacy Shaders/Transparent/Cutout/Diffuse" };
         static readonly Dictionary<string, Shader> s_shaders = new Dictionary<string, Shader>();
         static Dictionary<string, string> s_declared;
