@@ -142,7 +142,7 @@ namespace ArtCheckerEditor
                     Debug.LogError("从游戏对象" + go.name + "(包含子对象: " + (!isTop).ToString() + ")清理脚本:" + monos[i].name);
                     // Destroying the array entry leaves the array length unchanged, so the loop
                     // index stays valid.
-                    GameObject.DestroyImmediate(monos[i]);
+                    GameObject.DestroyImmediate(monos[i], true);
                     isContainsScript = true;
                 }
             }

@@ -85,6 +85,8 @@ namespace UnityEngine
 
         internal GameObject Root { get { return m_parent == null ? this : m_parent.Root; } }
 
+        internal override Object Owner { get { return Root; } }
+
         /// <summary>The object of the same hierarchy at a path that starts with the root's name.</summary>
         internal GameObject FindInHierarchy(string path)
         {
@@ -164,6 +166,8 @@ namespace UnityEngine
         public Transform transform { get { return m_go.transform; } }
 
         public override string name { get { return m_go.name; } set { m_go.name = value; } }
+
+        internal override Object Owner { get { return m_go.Root; } }
 
         public T GetComponent<T>() { return m_go.GetComponent<T>(); }
 

@@ -45,11 +45,19 @@ namespace UnityEngine
 
         public static void DestroyImmediate(Object obj) { DestroyImmediate(obj, false); }
 
+        /// <summary>An object that belongs to an asset is destroyed only with allowDestroyingAssets.</summary>
         public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
         {
-            if (!ReferenceEquals(obj, null))
+            if (ReferenceEquals(obj, null))
+                return;
+            if (!allowDestroyingAssets && Assets.PathOf(obj.Owner) != "")
+                Debug.LogError("Destroying assets is not permitted to avoid data loss. If you really want to remove an asset use DestroyImmediate (theObject, true);");
+            else
                 obj.Destroy();
         }
+
+        /// <summary>The object whose asset path says whether this one belongs to an asset.</summary>
+        internal virtual Object Owner { get { return this; } }
 
         internal virtual void Destroy() { m_destroyed = true; }
 
