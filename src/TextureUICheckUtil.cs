@@ -102,7 +102,7 @@ public class TextureUICheckUtil : EditorWindow
                 GUILayout.Label(_childrenPrefabFilePaths[i]);
                 if (GUILayout.Button("选定目录"))
                 {
-                    _uiPerfabPath = _childrenFolderPaths[i];
+                    _uiPerfabPath = _currentPath;
                 }
 
                 GUILayout.EndHorizontal();

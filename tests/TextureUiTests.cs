@@ -162,8 +162,10 @@ namespace ArtChecker.Tests
 
                 string other = p.Dir + "/Assets/Other";
                 string again = p.Run("-select", "Assets/Tex/used.png", "-select", "Assets/Tex/unused.png", "-executeMenuItem", Item, "-click", "分析 - UI",
-                    "-click", "返回上级", "-click", p.Dir, "-click", p.Dir + "/Assets", "-click", other, "-click", "选定目录", "-click", "重新分析 - UI");
+                    "-click", "返回上级", "-click", p.Dir, "-click", p.Dir + "/Assets", "-click", other, "-click", "选定目录", "-click", "重新分析 - UI",
+                    "-click", other + "/x", "-click", other + "/x/y", "-click", "选定目录");
                 Assert.Equal(0, p.ExitCode);
+                Assert.Contains("[Label] 当前选中的查找目录是:\n[Label] " + other + "/x/y\n", again);
                 Assert.Contains("[Label] 当前预设资源路径为：\n[Label] " + other + "/x\n", again);
                 Assert.Contains("[Label] Assets/Tex/unused.png\n[Label] 当前分析的资源引用信息为：\n[Label] " + other + "/x/y/z.prefab 在此资源中被引用 1 次\n", again);
                 Assert.Contains("[Label] 以下为完全没被引用过的资源：\n[Label] Assets/Tex/used.png\n", again);
