@@ -193,7 +193,7 @@ namespace ArtChecker.Tests
         }
 
         [Fact]
-        public void MainFormShowsFocusAndRisingCountsAndFoldsItsHeader()
+        public void MainFormShowsFocusAndRisingCountsAndKeepsItsHeaderFoldedAcrossRuns()
         {
             const string Item = "Selrifen/ArtChecker/MainForm";
             using (Project p = new Project())
@@ -201,9 +201,11 @@ namespace ArtChecker.Tests
                 string folded = p.Run("-executeMenuItem", Item, "-click", "MainForm");
                 Assert.Contains("[Toggle on] \u25BA <b><size=11>MainForm</size></b>\n", folded);
                 Assert.DoesNotContain("[HelpBox", folded);
+                Assert.Contains("[Toggle on] \u25BA <b><size=11>MainForm</size></b>\n", p.Run("-executeMenuItem", Item));
 
                 Assert.Contains("[Toggle on] \u25BC <b><size=11>MainForm</size></b>\n[HelpBox Warning] 当前窗体焦点:True\n"
-                    + "[HelpBox Warning] 已经更新的次数:3\n[HelpBox Warning] Inspector更新的次数:3\n", p.Run("-executeMenuItem", Item, "-click", "MainForm", "-click", "MainForm"));
+                    + "[HelpBox Warning] 已经更新的次数:2\n[HelpBox Warning] Inspector更新的次数:2\n", p.Run("-executeMenuItem", Item, "-click", "MainForm"));
+                Assert.Contains("[HelpBox Warning] 当前窗体焦点:False\n", p.Run("-executeMenuItem", Item, "-executeMenuItem", "Selrifen/ArtChecker/UI/清除UITexture图片"));
             }
         }
     }

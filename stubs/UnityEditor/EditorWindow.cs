@@ -2,6 +2,8 @@
 // part of the tools.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 
@@ -27,8 +29,12 @@ namespace UnityEditor
     public class EditorWindow : ScriptableObject
     {
         internal static readonly List<EditorWindow> s_open = new List<EditorWindow>();
+        static EditorWindow s_focused;
 
-        /// <summary>The open window of that type, or a new one that gets OnFocus once.</summary>
+        /// <summary>
+        /// The open window of that type, or a new one, given focus: the window that had focus gets
+        /// OnLostFocus and this one OnFocus.
+        /// </summary>
         public static EditorWindow GetWindow(Type t, bool utility = false, string title = null)
         {
             EditorWindow window = s_open.Find(w => w.GetType() == t);
@@ -36,6 +42,12 @@ namespace UnityEditor
             {
                 window = (EditorWindow)Activator.CreateInstance(t, true);
                 s_open.Add(window);
+            }
+            if (s_focused != window)
+            {
+                if (s_focused != null)
+                    s_focused.Call("OnLostFocus");
+                s_focused = window;
                 window.Call("OnFocus");
             }
             return window;
@@ -82,18 +94,56 @@ namespace UnityEditor
         public static void SetDirty(UnityEngine.Object target) { }
     }
 
-    /// <summary>Kept in memory for the host's run.</summary>
+    /// <summary>
+    /// Kept in the project folder's Library/EditorPrefs.txt, one "key, tab, value" a line: read at
+    /// first use, written on each set.
+    /// </summary>
     public class EditorPrefs
     {
-        static readonly Dictionary<string, object> s_values = new Dictionary<string, object>();
+        const string FilePath = "Library/EditorPrefs.txt";
+        static Dictionary<string, string> s_values;
 
-        public static string GetString(string key, string defaultValue) { return s_values.ContainsKey(key) ? (string)s_values[key] : defaultValue; }
+        static Dictionary<string, string> Values
+        {
+            get
+            {
+                if (s_values == null)
+                {
+                    s_values = new Dictionary<string, string>();
+                    foreach (string line in File.Exists(FilePath) ? File.ReadAllLines(FilePath) : new string[0])
+                    {
+                        int tab = line.IndexOf('\t');
+                        if (tab > 0)
+                            s_values[line.Substring(0, tab)] = line.Substring(tab + 1);
+                    }
+                }
+                return s_values;
+            }
+        }
 
-        public static void SetString(string key, string value) { s_values[key] = value; }
+        static void Set(string key, string value)
+        {
+            Values[key] = value;
+            Directory.CreateDirectory("Library");
+            File.WriteAllLines(FilePath, s_values.Select(p => p.Key + "\t" + p.Value));
+        }
 
-        public static bool GetBool(string key, bool defaultValue) { return s_values.ContainsKey(key) ? (bool)s_values[key] : defaultValue; }
+        public static string GetString(string key, string defaultValue)
+        {
+            string value;
+            return Values.TryGetValue(key, out value) ? value : defaultValue;
+        }
 
-        public static void SetBool(string key, bool value) { s_values[key] = value; }
+        public static void SetString(string key, string value) { Set(key, value); }
+
+        public static bool GetBool(string key, bool defaultValue)
+        {
+            string value;
+            bool result;
+            return Values.TryGetValue(key, out value) && bool.TryParse(value, out result) ? result : defaultValue;
+        }
+
+        public static void SetBool(string key, bool value) { Set(key, value.ToString()); }
     }
 
     public class EditorGUILayout
