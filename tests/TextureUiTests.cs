@@ -94,6 +94,11 @@ namespace ArtChecker.Tests
                     0, 0, 255, 0, 255, 0, 255, 0, 0, 255, 255, 255 }, File.ReadAllBytes(p.PathOf("Assets/Tex/t_rgb.tga")));
                 Assert.Equal(new byte[] { 255, 255, 255, 128, 128, 128, 255, 255, 255, 0, 0, 0 },
                     File.ReadAllBytes(p.PathOf("Assets/Tex/t_a.tga")).Skip(18));
+
+                p.Run("-select", "Assets/Tex/t_rgb.tga", "-executeMenuItem", "Selrifen/ArtChecker/纹理/RGBA拆分/PNG");
+                Assert.Equal(new[] { Color.FromArgb(255, 0, 0), Color.FromArgb(0, 255, 0), Color.FromArgb(0, 0, 255), Color.FromArgb(255, 255, 255) },
+                    Pixels(p.PathOf("Assets/Tex/t_rgb_rgb.png")));
+                Assert.False(p.Exists("Assets/Tex/t_rgb_a.png"));
             }
         }
 

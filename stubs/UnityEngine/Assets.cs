@@ -77,6 +77,7 @@ namespace UnityEngine
                 case ".jpg":
                 case ".jpeg":
                 case ".bmp":
+                case ".tga":
                     Texture2D texture = Texture2D.Load(path);
                     texture.name = name;
                     return texture;

@@ -1,4 +1,5 @@
 // Stand-in for Unity's renderers, meshes, materials, shaders and textures: not part of the tools.
+using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
@@ -165,6 +166,8 @@ namespace UnityEngine
         /// <summary>Decodes an image file through System.Drawing; pixel rows are kept bottom-up, as Unity does.</summary>
         internal static Texture2D Load(string path)
         {
+            if (path.EndsWith(".tga", StringComparison.OrdinalIgnoreCase))
+                return LoadTga(path);
             using (Bitmap bmp = new Bitmap(path))
             {
                 Texture2D tex = new Texture2D { width = bmp.Width, height = bmp.Height, m_pixels = new Color32[bmp.Width * bmp.Height] };
@@ -178,6 +181,42 @@ namespace UnityEngine
                 }
                 return tex;
             }
+        }
+
+        /// <summary>
+        /// Decodes a true-colour TGA, uncompressed (type 2) or run-length (type 10), of 24 or 32 bits
+        /// and either row origin; 24 bits give alpha 255.
+        /// </summary>
+        static Texture2D LoadTga(string path)
+        {
+            byte[] data = File.ReadAllBytes(path);
+            int type = data[2], width = BitConverter.ToUInt16(data, 12), height = BitConverter.ToUInt16(data, 14), bytes = data[16] / 8;
+            if ((type != 2 && type != 10) || (bytes != 3 && bytes != 4))
+                throw new NotSupportedException(path + ": only true-colour TGA files of 24 or 32 bits are read");
+            int pos = 18 + data[0] + (data[1] == 1 ? BitConverter.ToUInt16(data, 5) * ((data[7] + 7) / 8) : 0);
+            Color32[] read = new Color32[width * height];
+            for (int n = 0; n < read.Length;)
+            {
+                // A run-length packet's header gives its pixel count and whether one pixel repeats.
+                int count = 1;
+                bool run = false;
+                if (type == 10)
+                {
+                    count = (data[pos] & 0x7f) + 1;
+                    run = (data[pos++] & 0x80) != 0;
+                }
+                for (int k = 0; k < count && n < read.Length; k++, n++)
+                {
+                    read[n] = new Color32(data[pos + 2], data[pos + 1], data[pos], bytes == 4 ? data[pos + 3] : (byte)255);
+                    if (!run || k == count - 1)
+                        pos += bytes;
+                }
+            }
+            bool topFirst = (data[17] & 0x20) != 0;
+            Texture2D tex = new Texture2D { width = width, height = height, m_pixels = new Color32[read.Length] };
+            for (int row = 0; row < height; row++)
+                Array.Copy(read, row * width, tex.m_pixels, (topFirst ? height - 1 - row : row) * width, width);
+            return tex;
         }
 
         /// <summary>y counts from the bottom row.</summary>
