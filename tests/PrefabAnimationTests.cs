@@ -115,9 +115,9 @@ namespace ArtChecker.Tests
             {
                 // Only the first object has missing scripts: the scene is still saved.
                 p.Write("Assets/s.unity", "GameObject: A\n  OldScript:\n    speed: 3\n  GoneScript:\nGameObject: B\n  UITexture:\n")
-                    .Write("Assets/h.prefab", "GameObject: Hero\n  OldScript:\n  GameObject: Arm\n    OldScript:\n    GameObject: Hand\n      OldScript:\n");
+                    .Write("Assets/Hero.prefab", "GameObject: Hero\n  OldScript:\n  GameObject: Arm\n    OldScript:\n    GameObject: Hand\n      OldScript:\n");
 
-                string output = p.Run("-select", "Assets/s.unity", "-select", "Assets/h.prefab", "-executeMenuItem", "Selrifen/ArtChecker/检查Miss脚本");
+                string output = p.Run("-select", "Assets/s.unity", "-select", "Assets/Hero.prefab", "-executeMenuItem", "Selrifen/ArtChecker/检查Miss脚本");
 
                 Assert.Contains("Error: 游戏对象A(包含子对象: False)上有Miss脚本数量:2\n", output);
                 Assert.DoesNotContain("游戏对象B", output);
@@ -133,7 +133,7 @@ namespace ArtChecker.Tests
             {
                 p.Write("Assets/s.unity", "GameObject: Keep\n  UITexture:\nGameObject: Drop\n  UITexture:\n  MeshRenderer:\n")
                     .Write("Assets/same.unity", "GameObject: Keep\n  UITexture:\n")
-                    .Write("Assets/h.prefab", "GameObject: Keep\n  UITexture:\n  GameObject: Arm\n    UITexture:\n    OldScript:\n");
+                    .Write("Assets/Keep.prefab", "GameObject: Keep\n  UITexture:\n  GameObject: Arm\n    UITexture:\n    OldScript:\n");
                 // No menu item runs these: other editor code calls them in the editor's process.
                 string cwd = Directory.GetCurrentDirectory();
                 TextWriter stdout = Console.Out;
@@ -144,7 +144,7 @@ namespace ArtChecker.Tests
                 {
                     ScriptCleaner.ClearOneScene("Assets/s.unity", new[] { "Drop" }, false);
                     ScriptCleaner.ClearOneScene("Assets/same.unity", new[] { "Drop" }, false);
-                    ScriptCleaner.ClearOnePrefab("Assets/h.prefab", new[] { "Keep" }, true);
+                    ScriptCleaner.ClearOnePrefab("Assets/Keep.prefab", new[] { "Keep" }, true);
                 }
                 finally
                 {
@@ -156,7 +156,7 @@ namespace ArtChecker.Tests
                     + "Error: 从游戏对象Keep(包含子对象: True)清理脚本:Arm\n", log.ToString());
                 Assert.Equal("GameObject: Keep\n  active: 1\n  UITexture:\nGameObject: Drop\n  active: 1\n  MeshRenderer:\n", p.Read("Assets/s.unity"));
                 Assert.Equal("GameObject: Keep\n  UITexture:\n", p.Read("Assets/same.unity"));
-                Assert.Equal("GameObject: Keep\n  active: 1\n  UITexture:\n  GameObject: Arm\n    active: 1\n", p.Read("Assets/h.prefab"));
+                Assert.Equal("GameObject: Keep\n  active: 1\n  UITexture:\n  GameObject: Arm\n    active: 1\n", p.Read("Assets/Keep.prefab"));
             }
         }
 
@@ -184,17 +184,17 @@ namespace ArtChecker.Tests
         {
             using (Project p = AnimationProject())
             {
-                p.Write("Assets/h.prefab", "GameObject: Hero\n  Animator:\n    runtimeAnimatorController: f0000000000000000000000000000011\n"
+                p.Write("Assets/Hero.prefab", "GameObject: Hero\n  Animator:\n    runtimeAnimatorController: f0000000000000000000000000000011\n"
                     + "  GameObject: Pet\n    Animator:\n      runtimeAnimatorController: f0000000000000000000000000000012\n");
 
-                string output = p.Run("-select", "Assets/h.prefab", "-executeMenuItem", "Selrifen/ArtChecker/动画/转换为Legacy动画");
+                string output = p.Run("-select", "Assets/Hero.prefab", "-executeMenuItem", "Selrifen/ArtChecker/动画/转换为Legacy动画");
 
                 Assert.Contains("Error: Error Clip Count:2\n", output);
                 Assert.Equal("AnimationClip:\n  m_Name: run_legacy\n  m_Legacy: 1\n  m_AnimationType: 1\n  m_WrapMode: 2\n  m_LoopTime: 1\n"
                     + "  - classID: 21\n    attribute: _Color\n", p.Read("Assets/Anim/run_legacy.anim"));
                 string guid = Guid(p, "Assets/Anim/run_legacy.anim");
                 Assert.Equal("GameObject: Hero\n  active: 1\n  Animation:\n    clips: " + guid + "\n    clip: " + guid + "\n"
-                    + "  GameObject: Pet\n    active: 1\n", p.Read("Assets/h.prefab"));
+                    + "  GameObject: Pet\n    active: 1\n", p.Read("Assets/Hero.prefab"));
             }
         }
 

@@ -147,8 +147,8 @@ namespace ArtChecker.Tests
             {
                 p.Material("Assets/Mat/trail.mat", "d0000000000000000000000000000001", "Legacy Shaders/Diffuse")
                     .Material("Assets/Mat/body.mat", "d0000000000000000000000000000002", "Standard")
-                    .Write("Assets/GameAssets/Resources/VFX/fx.prefab", "GameObject: Fx\n  ParticleSystemRenderer:\n    trailMaterial: d0000000000000000000000000000001\n")
-                    .Write("Assets/GameAssets/Resources/Prefab/hero.prefab", "GameObject: Hero\n  GameObject: Body\n    MeshRenderer:\n"
+                    .Write("Assets/GameAssets/Resources/VFX/Fx.prefab", "GameObject: Fx\n  ParticleSystemRenderer:\n    trailMaterial: d0000000000000000000000000000001\n")
+                    .Write("Assets/GameAssets/Resources/Prefab/Hero.prefab", "GameObject: Hero\n  GameObject: Body\n    MeshRenderer:\n"
                         + "      sharedMaterials: d0000000000000000000000000000002, 0\n");
 
                 p.Run("-executeMenuItem", "Selrifen/ArtChecker/Shader/导出Prefab材质Shader表");
@@ -172,14 +172,14 @@ namespace ArtChecker.Tests
         {
             using (Project p = new Project())
             {
-                p.Write(PrefabDir + "hero.prefab", "GameObject: Hero\n" + Renderers);
+                p.Write(PrefabDir + "hero.prefab", "GameObject: hero\n" + Renderers);
 
                 string output = p.Run("-executeMenuItem", "Selrifen/ArtChecker/Render处理", "-openFile", p.PathOf(PrefabDir + "hero.prefab"),
                     "-click", "Select", "-click", "Process Single");
 
                 Assert.Equal(0, p.ExitCode);
                 Assert.Contains("[Button] Select->hero.prefab\n", output);
-                Assert.Equal("GameObject: Hero\n  active: 1\n  MeshRenderer:\n" + MeshOff
+                Assert.Equal("GameObject: hero\n  active: 1\n  MeshRenderer:\n" + MeshOff
                     + "  GameObject: Body\n    active: 1\n    SkinnedMeshRenderer:\n" + SkinOff + "      updateWhenOffscreen: 1\n",
                     p.Read(PrefabDir + "hero.prefab"));
             }

@@ -130,7 +130,7 @@ namespace ArtChecker.Tests
             using (Project p = WithTexture(new Project(), "Assets/Tex/bg.png"))
             {
                 p.Write("Assets/Tex/bg.png.meta", "guid: 9a000000000000000000000000000001\n")
-                    .Write(Form + "Login/login.prefab", "GameObject: Login\n" + Uses + "  GameObject: Hidden\n    active: 0\n  " + Uses.Replace("\n  ", "\n    ")
+                    .Write(Form + "Login/login.prefab", "GameObject: login\n" + Uses + "  GameObject: Hidden\n    active: 0\n  " + Uses.Replace("\n  ", "\n    ")
                         + "  GameObject: Plain\n    UITexture:\n")
                     .Write(Form + "top.prefab", "GameObject: Top\n" + Uses);
 
@@ -139,7 +139,7 @@ namespace ArtChecker.Tests
                 string listed = "[Label] " + Form + "Login/login.prefab\n";
                 Assert.Contains(listed + listed + "[Label] ---", output);
                 Assert.Contains("[Label] 共计查找出2个UI包含Texture没被清除\n", output);
-                Assert.Equal("GameObject: Login\n  active: 1\n  UITexture:\n  GameObject: Hidden\n    active: 0\n    UITexture:\n"
+                Assert.Equal("GameObject: login\n  active: 1\n  UITexture:\n  GameObject: Hidden\n    active: 0\n    UITexture:\n"
                     + "  GameObject: Plain\n    active: 1\n    UITexture:\n", p.Read(Form + "Login/login.prefab"));
                 Assert.Equal("GameObject: Top\n" + Uses, p.Read(Form + "top.prefab"));
             }

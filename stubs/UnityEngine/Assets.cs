@@ -72,7 +72,11 @@ namespace UnityEngine
             {
                 case ".prefab":
                 case ".mat":
-                    return Serializer.Read(File.ReadAllText(path)).FirstOrDefault();
+                    // A main asset is named after its file, whatever name the file holds.
+                    Object main = Serializer.Read(File.ReadAllText(path)).FirstOrDefault();
+                    if (main != null)
+                        main.name = name;
+                    return main;
                 case ".png":
                 case ".jpg":
                 case ".jpeg":

@@ -87,13 +87,14 @@ namespace UnityEngine
 
         internal override Object Owner { get { return Root; } }
 
-        /// <summary>The object of the same hierarchy at a path that starts with the root's name.</summary>
+        /// <summary>
+        /// The object of the same hierarchy at a path whose first name stands for the root, which a
+        /// renamed prefab file renames.
+        /// </summary>
         internal GameObject FindInHierarchy(string path)
         {
             string[] names = path.Split('/');
             GameObject go = Root;
-            if (go.name != names[0])
-                return null;
             for (int i = 1; i < names.Length && go != null; i++)
                 go = go.m_children.FirstOrDefault(c => c.name == names[i]);
             return go;
