@@ -163,7 +163,10 @@ namespace UnityEngine
     {
         Color32[] m_pixels;
 
-        /// <summary>Decodes an image file through System.Drawing; pixel rows are kept bottom-up, as Unity does.</summary>
+        /// <summary>
+        /// Decodes an image file, a .tga through LoadTga and the others through System.Drawing; pixel
+        /// rows are kept bottom-up, as Unity does.
+        /// </summary>
         internal static Texture2D Load(string path)
         {
             if (path.EndsWith(".tga", StringComparison.OrdinalIgnoreCase))
