@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEditor;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System;
 
@@ -23,6 +24,7 @@ public class TextureUICheckUtil : EditorWindow
     private string _currentPerfabPath;
 
     Vector2 _scrollPos = Vector2.zero;
+    Vector2 _resultScrollPos = Vector2.zero;
     private static float _widthWindow = 900;
     private static float _heightWindow = 900;
 
@@ -77,8 +79,7 @@ public class TextureUICheckUtil : EditorWindow
             }
             GUILayout.EndHorizontal();
 
-            // This scroll view and the result view below share _scrollPos, so scrolling one moves
-            // the other.
+            // This scroll view keeps its own position; the result view below has _resultScrollPos.
             _scrollPos = GUILayout.BeginScrollView(_scrollPos, GUILayout.Height(300));
             for (int i = 0; i < _childrenFolderPaths.Length; i++)
             {
@@ -123,7 +124,7 @@ public class TextureUICheckUtil : EditorWindow
         GUILayout.Space(10);
         if (_selectPathList != null && _selectPathList.Count != 0)
         {
-            _scrollPos = GUILayout.BeginScrollView(_scrollPos, true, true, GUILayout.Width(_widthWindow), GUILayout.Height(_heightWindow));
+            _resultScrollPos = GUILayout.BeginScrollView(_resultScrollPos, true, true, GUILayout.Width(_widthWindow), GUILayout.Height(_heightWindow));
             GUILayout.Space(10);
 
             GUI.backgroundColor = Color.green;
@@ -250,8 +251,9 @@ public class TextureUICheckUtil : EditorWindow
         {
             string path = AssetDatabase.GetAssetPath(obj);
             // DeepAssets expands selected folders into their contents; paths without a dot, which
-            // are mostly folders, are skipped.
-            if (path.Contains(".meta") || !path.Contains("."))
+            // are mostly folders, are skipped, and so is a path already listed (a texture's sprites
+            // share its path).
+            if (path.Contains(".meta") || !path.Contains(".") || _selectPathList.Contains(path))
             {
                 continue;
             }
@@ -271,11 +273,12 @@ public class TextureUICheckUtil : EditorWindow
             return;
         }
 
-        string[] prefabDirs = Directory.GetDirectories(strPrefabsPath);
+        // The chosen folder itself comes first, read without its subfolders, which follow one by one.
+        string[] prefabDirs = new[] { strPrefabsPath }.Concat(Directory.GetDirectories(strPrefabsPath)).ToArray();
         for (int i = 0; i < prefabDirs.Length; i++)
         {
 
-            string[] strFullPaths = GetFiles(prefabDirs[i], true);
+            string[] strFullPaths = GetFiles(prefabDirs[i], i != 0);
             for (int j = 0; j < strFullPaths.Length; j++)
             {
 
@@ -322,8 +325,8 @@ public class TextureUICheckUtil : EditorWindow
 
 
         int selectCount = _selectPathList.Count;
-        // Each selected GUID gets its own list in the dictionary; a GUID selected twice reuses the
-        // same list, so its hits are added twice.
+        // Each selected GUID gets its own list in the dictionary; GetSelectItem lists each path
+        // once, so no list gets its hits twice.
         for (int i = 0; i != selectCount; ++i)
         {
             EditorUtility.DisplayProgressBar("搜索预设引用关系", "搜索中..." + _selectPathList[i], (float)i / selectCount);

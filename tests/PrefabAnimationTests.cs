@@ -117,12 +117,14 @@ namespace ArtChecker.Tests
                 p.Write("Assets/s.unity", "GameObject: A\n  OldScript:\n    speed: 3\n  GoneScript:\nGameObject: B\n  UITexture:\n")
                     .Write("Assets/Hero.prefab", "GameObject: Hero\n  OldScript:\n  GameObject: Arm\n    OldScript:\n    GameObject: Hand\n      OldScript:\n");
 
-                string output = p.Run("-select", "Assets/s.unity", "-select", "Assets/Hero.prefab", "-executeMenuItem", "Selrifen/ArtChecker/检查Miss脚本");
+                string output = p.Run(p.EditScene("Assets/open.unity", "-select", "Assets/s.unity", "-select", "Assets/Hero.prefab", "-executeMenuItem", "Selrifen/ArtChecker/检查Miss脚本"));
 
                 Assert.Contains("Error: 游戏对象A(包含子对象: False)上有Miss脚本数量:2\n", output);
                 Assert.DoesNotContain("游戏对象B", output);
                 Assert.Contains("Error: 游戏对象Hero(包含子对象: True)上有Miss脚本数量:3\n", output);
                 Assert.Equal("GameObject: A\n  active: 1\n  OldScript:\n    speed: 3\n  GoneScript:\nGameObject: B\n  active: 1\n  UITexture:\n", p.Read("Assets/s.unity"));
+                // The open scene's unsaved edit was saved before s.unity replaced it.
+                Assert.Contains("ShowNormalScript:", p.Read("Assets/open.unity"));
             }
         }
 
@@ -143,6 +145,8 @@ namespace ArtChecker.Tests
                 try
                 {
                     ScriptCleaner.ClearOneScene("Assets/s.unity", new[] { "Drop" }, false);
+                    // An unsaved edit in the open s.unity is saved before same.unity replaces it.
+                    UnityEngine.GameObject.Find("Keep").AddComponent<UnityEngine.MeshFilter>();
                     ScriptCleaner.ClearOneScene("Assets/same.unity", new[] { "Drop" }, false);
                     ScriptCleaner.ClearOnePrefab("Assets/Keep.prefab", new[] { "Keep" }, true);
                 }
@@ -152,11 +156,13 @@ namespace ArtChecker.Tests
                     Console.SetOut(stdout);
                 }
 
-                Assert.Equal("Error: 从游戏对象Drop(包含子对象: False)清理脚本:Drop\n" + "Error: 从游戏对象Keep(包含子对象: True)清理脚本:Arm\n"
+                // Arm's missing script is a null entry: it is left, not matched or removed.
+                Assert.Equal("Error: 从游戏对象Drop(包含子对象: False)清理脚本:Drop\n"
+                    + "Dialog: Scene(s) Have Been Modified: Do you want to save the changes you made in the scenes: Assets/s.unity\n"
                     + "Error: 从游戏对象Keep(包含子对象: True)清理脚本:Arm\n", log.ToString());
-                Assert.Equal("GameObject: Keep\n  active: 1\n  UITexture:\nGameObject: Drop\n  active: 1\n  MeshRenderer:\n", p.Read("Assets/s.unity"));
+                Assert.Equal("GameObject: Keep\n  active: 1\n  UITexture:\n  MeshFilter:\nGameObject: Drop\n  active: 1\n  MeshRenderer:\n", p.Read("Assets/s.unity"));
                 Assert.Equal("GameObject: Keep\n  UITexture:\n", p.Read("Assets/same.unity"));
-                Assert.Equal("GameObject: Keep\n  active: 1\n  UITexture:\n  GameObject: Arm\n    active: 1\n", p.Read("Assets/Keep.prefab"));
+                Assert.Equal("GameObject: Keep\n  active: 1\n  UITexture:\n  GameObject: Arm\n    active: 1\n    OldScript:\n", p.Read("Assets/Keep.prefab"));
             }
         }
 
@@ -205,13 +211,14 @@ namespace ArtChecker.Tests
             {
                 p.Write("Assets/s.unity", "GameObject: Hero\n  Animator:\n    runtimeAnimatorController: f0000000000000000000000000000011\n");
 
-                p.Run("-select", "Assets/s.unity", "-select", "Assets/Anim/jump.anim", "-select", "Assets/Anim/old.anim",
-                    "-executeMenuItem", "Selrifen/ArtChecker/动画/转换为Legacy动画");
+                p.Run(p.EditScene("Assets/open.unity", "-select", "Assets/s.unity", "-select", "Assets/Anim/jump.anim", "-select", "Assets/Anim/old.anim",
+                    "-executeMenuItem", "Selrifen/ArtChecker/动画/转换为Legacy动画"));
 
                 string guid = Guid(p, "Assets/Anim/run_legacy.anim");
                 Assert.Equal("GameObject: Hero\n  active: 1\n  Animation:\n    clips: " + guid + "\n    clip: " + guid + "\n", p.Read("Assets/s.unity"));
                 Assert.Contains("m_Name: jump_legacy\n  m_Legacy: 1\n  m_AnimationType: 1\n  m_WrapMode: 0\n", p.Read("Assets/Anim/jump_legacy.anim"));
                 Assert.False(p.Exists("Assets/Anim/old_legacy.anim"));
+                Assert.Contains("ShowNormalScript:", p.Read("Assets/open.unity"));
             }
         }
 

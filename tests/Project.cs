@@ -42,6 +42,17 @@ namespace ArtChecker.Tests
             return Asset(relative, guid, "Material: " + Path.GetFileNameWithoutExtension(relative) + "\n  shader: " + shader + "\n");
         }
 
+        /// <summary>
+        /// Writes the scene and gives the host options that open it and leave it with an unsaved
+        /// edit (显示法线, installed by a run here first, adds a component to Rock), then the rest.
+        /// </summary>
+        public string[] EditScene(string scene, params string[] then)
+        {
+            Write(scene, "GameObject: SceneRoot\n  GameObject: Rock\n");
+            Run("-executeMenuItem", "Selrifen/ArtChecker/显示法线");
+            return new[] { "-openScene", scene, "-select", "SceneRoot/Rock", "-executeMenuItem", "Selrifen/ArtChecker/显示法线" }.Concat(then).ToArray();
+        }
+
         public string Read(string relative) { return File.ReadAllText(PathOf(relative)); }
 
         public bool Exists(string relative) { return File.Exists(PathOf(relative)); }

@@ -31,7 +31,7 @@ namespace ArtChecker.Tests
                     .Write(SceneDir + "b.unity", "GameObject: SceneRoot\n  GameObject: Rock\n    MeshFilter:\n    MeshRenderer:\n      sharedMaterials: " + Std + "\n")
                     .Write(SceneDir + "c.unity", "GameObject: SceneRoot\n  GameObject: Clean\n    MeshFilter:\n    MeshRenderer:\n      sharedMaterials: " + Ares + "\n");
 
-                string output = p.Run("-executeMenuItem", "Selrifen/ArtChecker/检查场景Shader", "-select", "SceneRoot/Props/Tree");
+                string output = p.Run(p.EditScene("Assets/open.unity", "-executeMenuItem", "Selrifen/ArtChecker/检查场景Shader", "-select", "SceneRoot/Props/Tree"));
 
                 Assert.Equal(0, p.ExitCode);
                 Assert.Contains("Dialog: CheckSceneShader: Check All Scene Shader successfully", output);
@@ -43,6 +43,8 @@ namespace ArtChecker.Tests
                     + "\nb场景包含的UnityShader：\n"
                     + Row("Rock", "SceneRoot/Rock", "Standard", "std.mat") + "\n",
                     p.Read("EditorOut/CheckSceneShaderTable.csv"));
+                // The open scene's unsaved edit was saved before the first scene replaced it.
+                Assert.Contains("ShowNormalScript:", p.Read("Assets/open.unity"));
             }
         }
 
@@ -174,6 +176,9 @@ namespace ArtChecker.Tests
             {
                 p.Write(PrefabDir + "hero.prefab", "GameObject: hero\n" + Renderers);
 
+                // A copy outside the project's Assets folder, under one whose name ends in "Assets", is not taken.
+                Assert.Contains("[HelpBox Error] To process a specified file,you should select a file first!",
+                    p.Run("-executeMenuItem", "Selrifen/ArtChecker/Render处理", "-openFile", p.PathOf("Old" + PrefabDir + "hero.prefab"), "-click", "Select"));
                 string output = p.Run("-executeMenuItem", "Selrifen/ArtChecker/Render处理", "-openFile", p.PathOf(PrefabDir + "hero.prefab"),
                     "-click", "Select", "-click", "Process Single");
 
@@ -192,12 +197,14 @@ namespace ArtChecker.Tests
             {
                 p.Write("Assets/GameAssets/ExportResources/Scene/s.unity", "GameObject: Root\n" + Renderers);
 
-                p.Run("-executeMenuItem", "Selrifen/ArtChecker/Render处理", "-openFile", p.PathOf("Assets/GameAssets/ExportResources/Scene/s.unity"),
-                    "-click", "Select", "-click", "Process Single");
+                // The open scene's unsaved edit is saved before the chosen scene replaces it.
+                p.Run(p.EditScene("Assets/open.unity", "-executeMenuItem", "Selrifen/ArtChecker/Render处理",
+                    "-openFile", p.PathOf("Assets/GameAssets/ExportResources/Scene/s.unity"), "-click", "Select", "-click", "Process Single"));
 
                 Assert.Equal("GameObject: Root\n  active: 1\n  MeshRenderer:\n" + MeshOff
                     + "  GameObject: Body\n    active: 1\n    SkinnedMeshRenderer:\n" + SkinOff,
                     p.Read("Assets/GameAssets/ExportResources/Scene/s.unity"));
+                Assert.Contains("ShowNormalScript:", p.Read("Assets/open.unity"));
             }
         }
 

@@ -155,6 +155,7 @@ namespace ArtChecker.Tests
                 p.Write("Assets/Tex/used.png.meta", "guid: " + Used + "\n").Write("Assets/Tex/unused.png.meta", "guid: " + Unused + "\n")
                     .Write("Assets/GameAssets/RawResources/ui/a.prefab", "GameObject: A\n  UITexture:\n    mainTexture: " + Used + "\n")
                     .Write("Assets/GameAssets/RawResources/mat/m.mat", "Material: m\n  _MainTex: " + Used + "\n  _Mask: " + Used + "\n")
+                    .Write("Assets/GameAssets/RawResources/top.prefab", "GameObject: Top\n  UITexture:\n    mainTexture: " + Used + "\n")
                     .Write("Assets/Other/x/y/z.prefab", "GameObject: Z\n  UITexture:\n    mainTexture: " + Unused + "\n");
 
                 Assert.Contains("Error: 请先点击需要检查的图片\n", p.Run("-executeMenuItem", Item));
@@ -163,6 +164,8 @@ namespace ArtChecker.Tests
                 Assert.Contains("[Label] Assets/Tex/used.png\n[Label] 当前分析的资源引用信息为：\n", first);
                 Assert.Contains("[Label] Assets/GameAssets/RawResources/ui/a.prefab 在此资源中被引用 1 次\n", first);
                 Assert.Contains("[Label] Assets/GameAssets/RawResources/mat/m.mat 在此资源中被引用 2 次\n", first);
+                // A prefab directly in the chosen folder is searched too.
+                Assert.Contains("[Label] Assets/GameAssets/RawResources/top.prefab 在此资源中被引用 1 次\n", first);
                 Assert.Contains("[Label] 以下为完全没被引用过的资源：\n[Label] Assets/Tex/unused.png\n", first);
 
                 string other = p.Dir + "/Assets/Other";

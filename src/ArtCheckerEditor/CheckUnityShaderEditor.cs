@@ -49,6 +49,8 @@ namespace ArtCheckerEditor
                 MapFileUtils.WalkTree("Assets/GameAssets/RawResources/scene", scnWalker);
 
                 List<WaringInfo> listShaderInfo = new List<WaringInfo>();
+                // Unsaved edits in the open scene are offered for saving before it is replaced.
+                if (!EditorSceneManager.SaveCurrentModifiedScenesIfUserWantsTo()) return;
                 for (int i = 0; i < scnWalker.fileList.Count; i++)
                 {
                     // Each OpenScene replaces the one before, so only the active scene is ever

@@ -18,6 +18,8 @@ namespace ArtCheckerEditor
         /// <param name="specificScripts">指定的脚本列表</param>
         public static void ClearOneScene(string file, string[] specificScripts, bool isExclude)
         {
+            // Unsaved edits in the open scene are offered for saving before it is replaced.
+            if (!EditorSceneManager.SaveCurrentModifiedScenesIfUserWantsTo()) return;
             //打开场景
             EditorSceneManager.OpenScene(file);
             //扫描场景中所有物体
@@ -73,6 +75,8 @@ namespace ArtCheckerEditor
         /// <param name="file">场景文件路径</param>
         public static void HasMissInOneScene(string file)
         {
+            // Unsaved edits in the open scene are offered for saving before it is replaced.
+            if (!EditorSceneManager.SaveCurrentModifiedScenesIfUserWantsTo()) return;
             //打开场景
             EditorSceneManager.OpenScene(file);
             //扫描场景中所有物体
@@ -125,6 +129,8 @@ namespace ArtCheckerEditor
             for (int i = 0; i < monos.Length; i++)
             {
                 isSpecific = false;
+                // A missing script is a null entry with no name to match: it is left as it is.
+                if (monos[i] == null) continue;
                 if (isExclude) //传入的是黑数组,与传入的数组不匹配
                 {
                     // A component's name is its GameObject's name, so the match is against object

@@ -13,6 +13,8 @@ namespace ArtCheckerEditor
     {
         public static void ConvertOneScene(string file)
         {
+            // Unsaved edits in the open scene are offered for saving before it is replaced.
+            if (!EditorSceneManager.SaveCurrentModifiedScenesIfUserWantsTo()) return;
             EditorSceneManager.OpenScene(file);
             // Every GameObject in the scene comes back here, so DoReplaceGO is called with isTop
             // true to look only at each object's own Animators.

@@ -47,10 +47,9 @@ namespace EditorSharedLibary {public class FileFinder
             for (int i = 0; i < arrFileName.Length; i++)
             {
                 string tmpStr = Path.GetExtension(arrFileName[i]);
-                // Contains is a substring test on exceptExt, so ".png.tga" excludes both; a file
-                // with no extension gives "", which every string contains, so it is always
-                // excluded.
-                if (!exceptExt.Contains(tmpStr))
+                // exceptExt is a "|"-separated list, and only a whole listed extension excludes a
+                // file, so ".c" or no extension is kept with ".cs" listed.
+                if (System.Array.IndexOf(exceptExt.Split('|'), tmpStr) < 0)
                 {
                     listFile.Add(arrFileName[i]);
                 }

@@ -33,7 +33,7 @@ namespace UnityEditor
 
         public static void ImportAsset(string path, ImportAssetOptions options) { Assets.Import(path); }
 
-        /// <summary>No SetDirty is needed: every loaded asset whose content changed is written.</summary>
+        /// <summary>Writes every loaded material whose content changed, and each prefab that SetDirty marked.</summary>
         public static void SaveAssets() { Assets.SaveAll(); }
 
         /// <summary>The stand-in knows the "t:Prefab" filter: the guids of the prefabs below the folders.</summary>
@@ -177,5 +177,14 @@ namespace UnityEditor.SceneManagement
         }
 
         public static bool SaveOpenScenes() { return SaveScene(SceneManager.GetActiveScene()); }
+
+        /// <summary>Asks whether to save the open scene when it is modified; the stand-in's dialog answers Save.</summary>
+        public static bool SaveCurrentModifiedScenesIfUserWantsTo()
+        {
+            Scene scene = SceneManager.GetActiveScene();
+            if (scene.IsDirty && EditorUtility.DisplayDialog("Scene(s) Have Been Modified", "Do you want to save the changes you made in the scenes: " + scene.m_path, "Save"))
+                scene.Save();
+            return true;
+        }
     }
 }

@@ -90,8 +90,7 @@ namespace UnityEditor
             return path;
         }
 
-        /// <summary>SaveAssets writes every changed asset, so there is nothing to mark.</summary>
-        public static void SetDirty(UnityEngine.Object target) { }
+        public static void SetDirty(UnityEngine.Object target) { Assets.SetDirty(target); }
     }
 
     /// <summary>

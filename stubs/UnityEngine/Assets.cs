@@ -18,6 +18,7 @@ namespace UnityEngine
         static readonly Dictionary<string, Object> s_byPath = new Dictionary<string, Object>();
         static readonly Dictionary<int, string> s_paths = new Dictionary<int, string>();
         static readonly Dictionary<string, string> s_savedText = new Dictionary<string, string>();
+        static readonly HashSet<string> s_dirty = new HashSet<string>();
         static Dictionary<string, string> s_guids;
 
         public static string Normalize(string path) { return path.Replace('\\', '/').TrimEnd('/'); }
@@ -171,11 +172,15 @@ namespace UnityEngine
         }
 
         /// <summary>Writes back every loaded prefab and material whose content changed.</summary>
+        /// <summary>Marks the asset that holds obj, so SaveAll writes it if it is a prefab.</summary>
+        public static void SetDirty(Object obj) { s_dirty.Add(PathOf(obj.Owner)); }
+
+        /// <summary>A changed material is written; a prefab only once SetDirty marked it, as in Unity.</summary>
         public static void SaveAll()
         {
             foreach (KeyValuePair<string, Object> entry in s_byPath.ToList())
             {
-                if ((entry.Value is GameObject || entry.Value is Material) && entry.Value)
+                if ((entry.Value is GameObject && s_dirty.Remove(entry.Key) || entry.Value is Material) && entry.Value)
                     Save(entry.Key, entry.Value, false);
             }
         }

@@ -202,9 +202,11 @@ namespace UnityEngine
     {
     }
 
-    /// <summary>A component whose class no loaded assembly holds: it compares equal to null.</summary>
+    /// <summary>A component whose class no loaded assembly holds: it compares equal to null, and reading its name throws as reading a null entry's does.</summary>
     internal sealed class MissingScript : MonoBehaviour
     {
         internal override bool IsAlive { get { return false; } }
+
+        public override string name { get { throw new NullReferenceException(); } set { throw new NullReferenceException(); } }
     }
 }

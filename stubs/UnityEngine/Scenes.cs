@@ -9,6 +9,12 @@ namespace UnityEngine.SceneManagement
         internal readonly List<GameObject> m_roots = new List<GameObject>();
         internal string m_path = "";
 
+        /// <summary>The scene's text when it was opened or last saved.</summary>
+        internal string m_savedText = "";
+
+        /// <summary>True when the scene holds changes that are not saved.</summary>
+        internal bool IsDirty { get { return Serializer.Write(m_roots) != m_savedText; } }
+
         /// <summary>The file name without extension; "" for the untitled scene the editor starts with.</summary>
         public string name { get { return Path.GetFileNameWithoutExtension(m_path); } }
 
@@ -26,6 +32,7 @@ namespace UnityEngine.SceneManagement
             Scene scene = new Scene { m_path = Assets.Normalize(path) };
             foreach (Object obj in Serializer.Read(File.ReadAllText(path)))
                 scene.AddRoot((GameObject)obj);
+            scene.m_savedText = Serializer.Write(scene.m_roots);
             foreach (GameObject old in SceneManager.s_active.m_roots)
                 old.MarkDestroyed();
             SceneManager.s_active = scene;
@@ -37,7 +44,10 @@ namespace UnityEngine.SceneManagement
             if (m_path == "")
                 Debug.LogError("The untitled scene has no file to save to.");
             else
-                File.WriteAllText(m_path, Serializer.Write(m_roots));
+            {
+                m_savedText = Serializer.Write(m_roots);
+                File.WriteAllText(m_path, m_savedText);
+            }
         }
     }
 

@@ -36,7 +36,8 @@ namespace PackageEditor.Package.MeshRender
                 // The filter is a comma-separated list of extensions without dots, as
                 // OpenFilePanel expects.
                 string path = EditorUtility.OpenFilePanel("Select File", CurrentDirectory, CN_FileExt);
-                if (!string.IsNullOrEmpty(path))
+                // Only a file inside an Assets folder is an asset that can be processed.
+                if (!string.IsNullOrEmpty(path) && path.Contains("/Assets/"))
                 {
                     _selectPath = path;
                     CurrentDirectory = Path.GetDirectoryName(path);
@@ -50,9 +51,9 @@ namespace PackageEditor.Package.MeshRender
             else if (GUILayout.Button("Process Single"))
             {
                 EditorUtility.DisplayProgressBar("ProcessRender", _selectPath, 0.5f);
-                // Turns the absolute disk path into a project-relative path. A path without
-                // "Assets" gives IndexOf -1, and Substring then throws.
-                var realpath = _selectPath.Substring(_selectPath.IndexOf("Assets"));
+                // Turns the absolute disk path into a project-relative path, from its "Assets" folder
+                // on; a folder whose name only ends in "Assets" is not taken for it.
+                var realpath = _selectPath.Substring(_selectPath.IndexOf("/Assets/") + 1);
                 // The check has no dot, so it matches any name that ends in "unity" or "prefab",
                 // not only those extensions.
                 if (_selectPath.EndsWith("unity", System.StringComparison.CurrentCultureIgnoreCase))

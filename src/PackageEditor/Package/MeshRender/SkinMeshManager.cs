@@ -69,10 +69,11 @@ namespace PackageEditor.Package.MeshRender
         public static void ProcessSkinRender(string path)
         {
             Debug.Log("Process:" + path);
-            // A path that does not load as a GameObject gives null here, and the next line then
-            // throws and stops the batch.
+            // A path that does not load as a GameObject gives null here and is skipped, so the
+            // batch goes on.
             GameObject go = AssetDatabase.LoadAssetAtPath(path, typeof(System.Object)) as GameObject;
-            Renderer[] renderers = go.GetComponentsInChildren<Renderer>();
+            if (go == null) return;
+            Renderer[] renderers = go.GetComponentsInChildren<Renderer>(true);
 
             for (int i = 0; i < renderers.Length; i++)
             {
@@ -98,24 +99,26 @@ namespace PackageEditor.Package.MeshRender
                 }
             }
 
-            // Edits go straight to the loaded prefab asset, and SaveAssets writes them to disk.
+            // Edits go straight to the loaded prefab asset; SetDirty makes SaveAssets write them
+            // to disk.
+            EditorUtility.SetDirty(go);
             AssetDatabase.SaveAssets();
         }
 
         public static void ProcessSceneRender(string path)
         {
             Debug.Log("ProcessScene:" + path);
-            // OpenScene with no mode replaces the open scenes, so unsaved edits in the editor are
-            // lost.
+            // OpenScene with no mode replaces the open scenes, so unsaved edits are offered for
+            // saving first; Cancel leaves this scene unprocessed.
+            if (!UnityEditor.SceneManagement.EditorSceneManager.SaveCurrentModifiedScenesIfUserWantsTo()) return;
             UnityEngine.SceneManagement.Scene scene = UnityEditor.SceneManagement.EditorSceneManager.OpenScene(path);
 
             var sceneObjs = scene.GetRootGameObjects();
 
             for (int j = 0; j < sceneObjs.Length; j++)
             {
-                // Inactive children are skipped, because GetComponentsInChildren is called without
-                // includeInactive.
-                var renderers = sceneObjs[j].GetComponentsInChildren<Renderer>();
+                // Inactive children are processed too, as includeInactive is true.
+                var renderers = sceneObjs[j].GetComponentsInChildren<Renderer>(true);
 
                 for (int i = 0; i < renderers.Length; i++)
                 {
