@@ -171,7 +171,6 @@ namespace UnityEngine
             return guid;
         }
 
-        /// <summary>Writes back every loaded prefab and material whose content changed.</summary>
         /// <summary>Marks the asset that holds obj, so SaveAll writes it if it is a prefab.</summary>
         public static void SetDirty(Object obj) { s_dirty.Add(PathOf(obj.Owner)); }
 
