@@ -53,7 +53,7 @@ public class GameUITextureCheck : EditorWindow
                         // The overall fraction is the finished folders plus this folder's share.
                         // Example: with 4 folders, i=1 and j=4 of 10 files gives 0.25 + 5/10/4 =
                         // 0.375.
-                        float percent = (float)(i * 1.0f / prefabDirs.Length) + (float)(j + 1.0f) / strFullPaths.Length / prefabDirs.Length;
+                        float percent = i * 1.0f / prefabDirs.Length + (j + 1.0f) / strFullPaths.Length / prefabDirs.Length;
 
                         EditorUtility.DisplayProgressBar("遍历资源中", path, percent);
 

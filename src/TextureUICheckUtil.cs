@@ -288,7 +288,7 @@ public class TextureUICheckUtil : EditorWindow
                 {
                     string path = strFullPaths[j];
 
-                    float percent = (float)(i * 1.0f / prefabDirs.Length) + (float)(j + 1.0f) / strFullPaths.Length / prefabDirs.Length;
+                    float percent = i * 1.0f / prefabDirs.Length + (j + 1.0f) / strFullPaths.Length / prefabDirs.Length;
 
                     EditorUtility.DisplayProgressBar("GetAllPrefabs", path, percent);
 
