@@ -114,7 +114,6 @@ namespace ArtCheckerEditor
                                 }
                             }
                             Material[] uMaterials = null;
-                            bool isIgnore;
                             switch (_rendererType)
                             {
                                 case RendererType.MeshRenderer:
@@ -123,7 +122,6 @@ namespace ArtCheckerEditor
                                     // other renderers are still checked.
                                     if (mf == null) continue;
                                     MeshRenderer mr = _renders[j].transform.GetComponent<MeshRenderer>();
-                                    Mesh mesh = mf.sharedMesh;
                                     uMaterials = mr.sharedMaterials;
                                     break;
                                 case RendererType.SkinMesh:
@@ -141,9 +139,6 @@ namespace ArtCheckerEditor
                                 default:
                                     break;
                             }
-                            // isIgnore is set but not read, so particle renderers are still
-                            // reported.
-                            isIgnore = _rendererType == RendererType.ParticleSystemRenderer ? true : false;
                             for (int index = 0; (uMaterials != null) && index < uMaterials.Length; index++)
                             {
                                 // Null material slots pass this test, but the inner check drops

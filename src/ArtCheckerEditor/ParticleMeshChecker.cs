@@ -103,7 +103,6 @@ namespace ArtCheckerEditor
             }
             else if (rd is MeshRenderer)
             {
-                MeshRenderer mr = rd as MeshRenderer;
                 MeshFilter mf = rd.gameObject.GetComponent<MeshFilter>();
                 if (mf != null)
                 {
@@ -117,7 +116,7 @@ namespace ArtCheckerEditor
                 // The whole array of meshCount slots is added and counted, including any slots
                 // that GetMeshes left null, so the alignment with gonames holds.
                 Mesh[] mss = new Mesh[psr.meshCount];
-                int cnt = psr.GetMeshes(mss);
+                psr.GetMeshes(mss);
                 msList.AddRange(mss);
                 return mss.Length;
             }

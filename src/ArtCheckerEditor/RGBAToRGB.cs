@@ -85,11 +85,11 @@ namespace ArtCheckerEditor
 
             // Files land beside the source as name_rgb and name_a with outExt appended. outExt
             // must include the dot and be lower case to match a case.
-            string newPathRgb = WriteTextureToFile(ref dir, name + "_rgb", outExt, bitmapRgb);
+            WriteTextureToFile(ref dir, name + "_rgb", outExt, bitmapRgb);
 
             if (hasAlpha)
             {
-                string newPathA = WriteTextureToFile(ref dir, name + "_a", outExt, bitmapA);
+                WriteTextureToFile(ref dir, name + "_a", outExt, bitmapA);
             }
 
 
