@@ -23,7 +23,7 @@ namespace PackageEditor.Package.MeshRender
         {
             List<string> list = new List<string>();
 
-            list.AddRange(FileFinder.GetFiles(CN_PREFAB_PATH, CN_PREFAB_EXT, SearchOption.AllDirectories, ".svn|.DStore|.DS_Store|.meta|.cs"));
+            list.AddRange(FileFinder.GetFiles(CN_PREFAB_PATH, CN_PREFAB_EXT, SearchOption.AllDirectories, Defines.CommonExceptionEx));
 
             Debug.Log("PathCount:" + list.Count);
             return list;

@@ -23,9 +23,7 @@ namespace PackageEditor.Package.MeshRender
         public static List<string> GetPrefabList()
         {
             List<string> listPath = new List<string>();
-            // The exclusion string matches Defines.CommonExceptionEx; if one changes, the other
-            // should too.
-            listPath.AddRange(FileFinder.GetFiles(CN_PREFAB_PATH, CN_PREFAB_EXT, System.IO.SearchOption.AllDirectories, ".svn|.DStore|.DS_Store|.meta|.cs"));
+            listPath.AddRange(FileFinder.GetFiles(CN_PREFAB_PATH, CN_PREFAB_EXT, System.IO.SearchOption.AllDirectories, Defines.CommonExceptionEx));
             Debug.Log("PathCount:" + listPath.Count.ToString());
             return listPath;
         }
@@ -33,7 +31,7 @@ namespace PackageEditor.Package.MeshRender
         public static List<string> GetSceneList()
         {
             List<string> listPath = new List<string>();
-            listPath.AddRange(FileFinder.GetFiles(CN_SCENE_PATH, CN_SCENE_EXT, System.IO.SearchOption.AllDirectories, ".svn|.DStore|.DS_Store|.meta|.cs"));
+            listPath.AddRange(FileFinder.GetFiles(CN_SCENE_PATH, CN_SCENE_EXT, System.IO.SearchOption.AllDirectories, Defines.CommonExceptionEx));
             Debug.Log("PathCount:" + listPath.Count.ToString());
             return listPath;
         }
