@@ -377,7 +377,7 @@ public class TextureUICheckUtil : EditorWindow
                     infobyte = new byte[fs.Length];
                     fs.Read(infobyte, 0, (int)fs.Length);
                 }
-                string canshu = Encoding.Default.GetString(infobyte);
+                string text = Encoding.Default.GetString(infobyte);
 
                 int index = 0;
                 int count = 0;
@@ -386,7 +386,7 @@ public class TextureUICheckUtil : EditorWindow
                     // After each hit the search moves on by one character, so overlapping hits are
                     // counted as well. Example: two references to a texture in a material count as
                     // 2.
-                    index = canshu.IndexOf(strGUID, index);
+                    index = text.IndexOf(strGUID, index);
                     if (-1 != index)
                     {
                         count++;
@@ -396,9 +396,9 @@ public class TextureUICheckUtil : EditorWindow
 
                 if (count != 0)
                 {
-                    canshu = _prefabList[i] + " 在此资源中被引用 " + count + " 次";
+                    text = _prefabList[i] + " 在此资源中被引用 " + count + " 次";
 
-                    list.Add(canshu);
+                    list.Add(text);
                 }
 
 

@@ -18,7 +18,7 @@ namespace ArtCheckerEditor
             {
                 EditorGUILayout.BeginHorizontal(GUILayout.MinHeight(10f));
                 GUILayout.Space(10f);
-                EditorGUILayout.HelpBox("当前窗体焦点:" + _isForce.ToString(), MessageType.Warning);
+                EditorGUILayout.HelpBox("当前窗体焦点:" + _isFocus.ToString(), MessageType.Warning);
                 GUILayout.Space(10f);
                 EditorGUILayout.EndHorizontal();
 
@@ -41,7 +41,7 @@ namespace ArtCheckerEditor
 
         private int _updateCount = 0;
         private int _InspectorUpdateCount = 0;
-        private bool _isForce = false;
+        private bool _isFocus = false;
 
         private void Update()
         {
@@ -68,12 +68,12 @@ namespace ArtCheckerEditor
 
         private void OnFocus()
         {
-            _isForce = true;
+            _isFocus = true;
         }
 
         private void OnLostFocus()
         {
-            _isForce = false;
+            _isFocus = false;
         }
 
         //Hierarchy有如下变化的话
